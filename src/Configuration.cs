@@ -1,0 +1,15 @@
+using Microsoft.Extensions.Configuration;
+
+namespace CertDaemon
+{
+    /// <summary>
+    /// Static path settings; nothing in the shown code assigns or reads these fields.
+    /// </summary>
+    public class Configuration
+    {
+        public static string Logfile_Path;
+        public static string Datafile_Path;
+        public static string HAProxy_Folder;
+    
+    }
+}

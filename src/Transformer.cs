@@ -1,0 +1,33 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace CertDaemon
+{
+    public class Transformer
+    {
+        /// <summary>
+        /// Reads data.data[key] from the response JSON, as in {"data":{"data":{"x":"cert"}}} with
+        /// key "x".
+        /// </summary>
+        public static string ConvertResponseToValue(string response, string key)
+        {
+            try
+            {
+                JObject json = JsonConvert.DeserializeObject<JObject>(response);
+                // A missing key gives null, while a missing "data" object throws and ends in the
+                // catch block.
+                String data = (String)json["data"]["data"][key];
+                return data;
+            }
+            catch (Exception ex)
+            {
+                LogUtil.WriteToFile(DateTime.Now.ToString() + " : " + ex.Message);
+                // Failures return an empty string, which the caller logs as a missing certificate.
+                return "";
+            }
+
+        }
+
+    }
+}

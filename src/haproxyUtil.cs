@@ -1,0 +1,10 @@
+namespace CertDaemon
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class haproxyUtil
+    {
+
+    }
+}
