@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 
 namespace CertDaemon
 {
@@ -27,6 +28,24 @@ namespace CertDaemon
                 return "";
             }
 
+        }
+
+        /// <summary>
+        /// Reads data.keys from a list response, as in {"data":{"keys":["x","y"]}}.
+        /// </summary>
+        public static List<string> ConvertResponseToList(string response)
+        {
+            try
+            {
+                JObject json = JsonConvert.DeserializeObject<JObject>(response);
+                // A missing "data" or "keys" throws and ends in the catch block.
+                return json["data"]["keys"].ToObject<List<string>>();
+            }
+            catch (Exception ex)
+            {
+                LogUtil.WriteToFile(DateTime.Now.ToString() + " : " + ex.Message);
+                return new List<string>();
+            }
         }
 
     }
