@@ -1,6 +1,7 @@
 // Stands in for HashiCorp Vault's KV v2 read API (engine mounted at secret/) for CertDaemon.
 // Serves the secrets of the JSON file given as the argument, {"<name>": {"<field>": "<value>"}},
-// read afresh on each request; no token check, no writes.
+// read afresh on each request; no writes. A token given as the second argument must come in the
+// X-Vault-Token header, else the answer is 403.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,16 +18,17 @@ while (true)
     var secrets = JsonNode.Parse(File.ReadAllText(args[0])).AsObject();
     var path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
     JsonNode body = null;
-    if (path == "/v1/secret/metadata/" && context.Request.QueryString["list"] == "true" && secrets.Count > 0)
+    bool allowed = args.Length < 2 || context.Request.Headers["X-Vault-Token"] == args[1];
+    if (allowed && path == "/v1/secret/metadata/" && context.Request.QueryString["list"] == "true" && secrets.Count > 0)
     {
         var keys = new JsonArray(secrets.Select(secret => JsonValue.Create(secret.Key)).ToArray());
         body = new JsonObject { ["data"] = new JsonObject { ["keys"] = keys } };
     }
-    else if (path.StartsWith("/v1/secret/data/") && secrets[path.Substring("/v1/secret/data/".Length)] is JsonNode fields)
+    else if (allowed && path.StartsWith("/v1/secret/data/") && secrets[path.Substring("/v1/secret/data/".Length)] is JsonNode fields)
     {
         body = new JsonObject { ["data"] = new JsonObject { ["data"] = fields.DeepClone() } };
     }
-    context.Response.StatusCode = body == null ? 404 : 200;
+    context.Response.StatusCode = !allowed ? 403 : body == null ? 404 : 200;
     context.Response.ContentType = "application/json";
     context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body?.ToJsonString() ?? "{\"errors\":[]}"));
     context.Response.Close();
