@@ -67,9 +67,9 @@ namespace CertDaemon
                     }
                 }
 
-                // Appends every new item, including ones whose fetch failed, so after a restart
-                // those are treated as handled.
-                FileUtil.AddToFile(path,currgeolist);
+                // Appends only the items written in this pass; failed ones are retried and are
+                // appended once they succeed.
+                FileUtil.AddToFile(path,currgeolist.Where(mainSet.Contains));
 
 
 
