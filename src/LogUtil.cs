@@ -9,7 +9,7 @@ namespace CertDaemon
         /// The settings file is required; a missing appsetting.json throws when this type is first
         /// used.
         /// </summary>
-        private static IConfiguration configuration =
+        internal static IConfiguration configuration =
             new ConfigurationBuilder().AddJsonFile("appsetting.json", false, true).AddEnvironmentVariables().Build();
         private static string path = configuration.GetValue<string>("logfilepath");
 

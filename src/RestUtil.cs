@@ -9,8 +9,6 @@ namespace CertDaemon
 	class RestUtil
 	{
 		static HttpClient _httpClient = new HttpClient();
-		private static IConfiguration configuration =
-			new ConfigurationBuilder().AddJsonFile("appsetting.json", false, true).AddEnvironmentVariables().Build();
 		public static HttpResponse Get(String url)
 		{
 			return GetResponse(HttpMethod.Get, url, null);
@@ -28,7 +26,7 @@ namespace CertDaemon
 				// Headers are shared by the static client, so they are reset and re-added on every
 				// request.
 				_httpClient.DefaultRequestHeaders.Clear();
-				_httpClient.DefaultRequestHeaders.Add("X-Vault-Token",configuration.GetValue<string>("vaulttoken"));
+				_httpClient.DefaultRequestHeaders.Add("X-Vault-Token",LogUtil.configuration.GetValue<string>("vaulttoken"));
 				var request = new HttpRequestMessage(method, url) { Content = content };
 				// Blocks on the async call; a timeout or network error ends up in the catch block.
 				var response = _httpClient.SendAsync(request).Result;
