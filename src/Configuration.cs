@@ -1,9 +1,7 @@
-using Microsoft.Extensions.Configuration;
-
 namespace CertDaemon
 {
     /// <summary>
-    /// Static path settings; nothing in the shown code assigns or reads these fields.
+    /// Static path settings; nothing assigns or reads these fields.
     /// </summary>
     public class Configuration
     {
