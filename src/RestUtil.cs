@@ -1,8 +1,6 @@
 using Microsoft.Extensions.Configuration;
-using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.Net.Http;
-using System.Runtime.InteropServices.ComTypes;
 using CertDaemon.Model;
 namespace CertDaemon
 {
