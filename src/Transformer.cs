@@ -18,8 +18,7 @@ namespace CertDaemon
                 JObject json = JsonConvert.DeserializeObject<JObject>(response);
                 // A missing key gives null, while a missing "data" object throws and ends in the
                 // catch block.
-                String data = (String)json["data"]["data"][key];
-                return data;
+                return (String)json["data"]["data"][key];
             }
             catch (Exception ex)
             {
